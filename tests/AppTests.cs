@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -19,6 +20,11 @@ public class AppTests
 
     /// <summary>The text of each "screen" command, in order.</summary>
     static string[] Screens(string output) => output.Split("UIWorld ").Skip(1).ToArray();
+
+    /// <summary>The names of the screen's objects in order, joined by spaces.</summary>
+    static string Names(string screen) => string.Join(" ", screen.Split('\n').Select(l => l.Trim().Split(' ')[0]));
+
+    static float X(string line) => float.Parse(Regex.Match(line, @"pos=\(([-\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 
     static string Line(string screen, string name) => screen.Split('\n').First(l => l.TrimStart().StartsWith(name + " "));
 
@@ -74,5 +80,39 @@ public class AppTests
 
         Assert.Contains("App Begin", output);
         Assert.DoesNotContain("UIWorld", output);
+    }
+
+    [Fact]
+    public void ACategoryListsItsMovesWithStarsAndCloses()
+    {
+        string output = Run("wait 1.5\nclick Btn2\nwait 0.2\nscreen\nwait 0.3\nscreen\nclick Top/BtnBack\nwait 0.2\nscreen\nwait 0.3\nscreen");
+        string[] screens = Screens(output);
+
+        Assert.Contains("ClickBtn:1", output);
+        Assert.Contains("list[0]= Warm-up", output);
+        Assert.InRange(X(Line(screens[0], "SeconeLevelUI")), 1, 719);
+        Assert.Contains("Level2 SeconeLevelUI Top Title BtnBack ScrollView Content AnimitionItem Icon TxtTitle FloorStar Star1 Star1 Star2 "
+            + "AnimitionItem Icon TxtTitle FloorStar Star1 Star2 Star2 Level3", Names(screens[1]));
+        Assert.Equal(0, X(Line(screens[1], "SeconeLevelUI")));
+        Assert.Equal("\"Footwork\" 3 \"Box Step\" 4 \"Heel Toe\"",
+            string.Join(" ", Regex.Matches(screens[1], @"ActionIcon/(\d)|text=("".*"")").Select(m => m.Groups[1].Value + m.Groups[2].Value)));
+        Assert.Contains("ScrollView pos=(0, -50) size=(640, 1044)", screens[1]);
+        Assert.Contains("SecondUI close!", output);
+        Assert.InRange(X(Line(screens[2], "SeconeLevelUI")), 1, 719);
+        Assert.DoesNotContain("SeconeLevelUI", screens[3]);
+    }
+
+    [Fact]
+    public void AnOpenListBlocksOtherListsAndHelpAndEscapeClosesIt()
+    {
+        string[] screens = Screens(Run("wait 1.5\nclick Btn2\nwait 0.5\nclick Btn3\nclick BtnHelp\nwait 0.5\nscreen\n"
+            + "key Escape\nwait 0.5\nscreen\nclick Btn3\nwait 0.5\nscreen"));
+
+        Assert.Single(Regex.Matches(screens[0], "SeconeLevelUI"));
+        Assert.Contains("text=\"Footwork\"", screens[0]);
+        Assert.DoesNotContain("HelpUI", screens[0]);
+        Assert.DoesNotContain("SeconeLevelUI", screens[1]);
+        Assert.Contains("FirstLevelUI", screens[1]);
+        Assert.Contains("text=\"Spins\"", screens[2]);
     }
 }
