@@ -115,4 +115,19 @@ public class AppTests
         Assert.Contains("FirstLevelUI", screens[1]);
         Assert.Contains("text=\"Spins\"", screens[2]);
     }
+
+    [Fact]
+    public void HelpLinksToTheStoreAndClosesByBackOrEscape()
+    {
+        string output = Run("wait 1.5\nclick BtnHelp\nwait 0.3\nscreen\nclick BtnStore\nclick Btn1\nkey Escape\nscreen\n"
+            + "click BtnHelp\nwait 0.3\nclick Top/BtnBack\nclick Btn1\nwait 0.5\nscreen");
+        string[] screens = Screens(output);
+
+        Assert.Matches(@"\n {6}HelpUI pos=\(0, 0\)", screens[0]);
+        Assert.Contains("Click btnLink2StoreClick!\nOpenURL https://app.adjust.com/YOUR_TRACKER_TOKEN", output.Replace("\r", ""));
+        Assert.DoesNotContain("HelpUI", screens[1]);
+        Assert.DoesNotContain("SeconeLevelUI", screens[1]);
+        Assert.DoesNotContain("HelpUI", screens[2]);
+        Assert.Contains("text=\"Warm-up\"", screens[2]);
+    }
 }
