@@ -130,4 +130,42 @@ public class AppTests
         Assert.DoesNotContain("HelpUI", screens[2]);
         Assert.Contains("text=\"Warm-up\"", screens[2]);
     }
+
+    /// <summary>
+    /// What a screen of a playing move shows: a banner, the clip's speed and whole second, or the
+    /// replay button at the end.
+    /// A time in (k, k + 1] counts as second k.
+    /// </summary>
+    static string Phase(string screen)
+    {
+        Match clip = Regex.Match(screen, @"time=([\d.]+) speed=([\d.]+)");
+        Match step = Regex.Match(screen, @"ActionStep/(\d)");
+        return screen.Contains("ReplayUI") ? "replay banner" : step.Success ? "step banner " + step.Groups[1]
+            : clip.Success ? clip.Groups[2] + "@" + (Math.Ceiling(float.Parse(clip.Groups[1].Value, CultureInfo.InvariantCulture)) - 1)
+            : screen.Contains("BtnReplay") ? "BtnReplay" : "held";
+    }
+
+    const string OpenFirstMove = "wait 1.5\nclick Btn1\nwait 0.5\nclick AnimitionItem\nwait 0.5\nscreen\n";
+
+    [Fact]
+    public void AMovePlaysOnceThenStepByStepWithABannerBeforeEachStep()
+    {
+        string[] screens = Screens(Run(OpenFirstMove + "click GuideUI\n" + string.Concat(Enumerable.Repeat("screen\nwait 0.1\n", 170)) + "screen"));
+
+        Assert.Contains("Level3 PlayUI Top BtnBack Text", Names(screens[0]));
+        Assert.Contains("text=\"Side Step\"", screens[0]);
+        Assert.Contains("GuideUI", screens[0]);
+        Assert.DoesNotContain("FirstLevelUI", screens[0]);
+        Assert.DoesNotContain("SeconeLevelUI", screens[0]);
+        Assert.Contains("World SphereSkyBox Character Focus Model", Names(screens[0]));
+        Assert.DoesNotContain("clip=", screens[0]);
+        Assert.DoesNotContain("GuideUI", screens[1]);
+        Assert.Contains("clip=Clip1 time=0.03 speed=1", screens[1]);
+        Assert.Contains("text=\"Slow\"", screens[1]);
+        string[] phases = screens.Skip(1).Select(Phase).ToArray();
+        Assert.Equal("1@0 1@1 1@2 replay banner step banner 1 0.5@0 step banner 2 0.5@1 step banner 3 0.5@2 BtnReplay",
+            string.Join(" ", phases.Where((p, i) => i == 0 || p != phases[i - 1])));
+        Assert.NotEqual(Line(screens[^2], "WorldCamera"), Line(screens[^1], "WorldCamera"));
+        Assert.DoesNotContain("BtnPlayOrPause", screens[^1]);
+    }
 }
