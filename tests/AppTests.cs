@@ -168,4 +168,36 @@ public class AppTests
         Assert.NotEqual(Line(screens[^2], "WorldCamera"), Line(screens[^1], "WorldCamera"));
         Assert.DoesNotContain("BtnPlayOrPause", screens[^1]);
     }
+
+    [Fact]
+    public void ThePlayBarPausesChangesSpeedReplaysAndGoesBack()
+    {
+        string[] screens = Screens(Run(OpenFirstMove + "click GuideUI\nwait 0.5\nclick BtnPlayOrPause\nwait 0.5\nscreen\n"
+            + "click BtnChangeSpeed\nscreen\nclick BtnPlayOrPause\nscreen\nclick BtnChangeSpeed\nscreen\nclick BtnChangeSpeed\nscreen\n"
+            + "wait 16\nclick BtnReplay\nscreen\nwait 0.5\nscreen\nwait 6\nkey Escape\nscreen\nwait 0.2\nscreen\n"
+            + "click AnimitionItem\nwait 2\nscreen"));
+
+        Assert.DoesNotContain("clip=", screens[1]);
+        Assert.Contains("BtnPlayOrPause pos=(-100, -480) size=(120, 120) sprite=UI/Textures/play", screens[1]);
+        Assert.Contains("text=\"Slow\"", screens[2]);
+        Assert.Contains("clip=Clip1 time=0.57 speed=1", screens[3]);
+        Assert.Contains("sprite=UI/Textures/pause", screens[3]);
+        Assert.Contains("speed=0.5", screens[4]);
+        Assert.Contains("text=\"Fast\"", screens[4]);
+        Assert.Contains("speed=1", screens[5]);
+        Assert.Contains("text=\"Slow\"", screens[5]);
+
+        Assert.Contains("clip=Clip1 time=0.03 speed=1", screens[6]);
+        Assert.Contains("PlayUI Top BtnBack Text BtnPlayOrPause BtnChangeSpeed Text GameWorld", Names(screens[6]));
+        Assert.Equal(Line(screens[6], "WorldCamera"), Line(screens[7], "WorldCamera"));
+
+        Assert.Contains("ActionStepUI", screens[8]);
+        Assert.Contains("Level1 FirstLevelUI", Names(screens[8]));
+        Assert.Contains("Level2 SeconeLevelUI", Names(screens[8]));
+        Assert.DoesNotContain("PlayUI", screens[8]);
+        Assert.Contains("World App", Names(screens[8]));
+        Assert.DoesNotContain("TweenUI", screens[9]);
+        Assert.DoesNotContain("GuideUI", screens[10]);
+        Assert.Contains("clip=Clip1 time=2.03 speed=1", screens[10]);
+    }
 }
