@@ -54,7 +54,7 @@ public class Host
         switch (words[0])
         {
             case "wait":
-                for (int i = (int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) / FrameTime); i > 0 && !Engine.QuitRequested; i--) Engine.Frame(FrameTime);
+                for (int i = (int)Math.Round(Number(words[1]) / FrameTime); i > 0 && !Engine.QuitRequested; i--) Engine.Frame(FrameTime);
                 break;
             case "click":
                 int n = words.Length > 2 ? int.Parse(words[2]) : 1;
@@ -69,6 +69,16 @@ public class Host
                 Engine.Frame(FrameTime);
                 Input.keysDown.Clear();
                 break;
+            case "drag":
+                Touches(new Touch { phase = TouchPhase.Moved, position = new Vector2(360, 640), deltaPosition = new Vector2(Number(words[1]), 0) });
+                break;
+            case "pinch":
+                // One finger stays; the other starts far enough away that the distance can shrink by D.
+                float grow = Number(words[1]), start = 40 + (grow < 0 ? 200 - grow : 200);
+                foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
+                    Touches(new Touch { phase = phase, position = new Vector2(360, 40) },
+                        new Touch { phase = phase, position = new Vector2(360, phase == TouchPhase.Began ? start : start + grow) });
+                break;
             case "screen":
                 foreach (GameObject root in Engine.Roots) Print(root.transform, "");
                 break;
@@ -76,6 +86,16 @@ public class Host
                 output.WriteLine("unknown command " + words[0]);
                 break;
         }
+    }
+
+    static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+    /// <summary>Holds these touches for one frame.</summary>
+    static void Touches(params Touch[] touches)
+    {
+        Input.touches = touches;
+        Engine.Frame(FrameTime);
+        Input.touches = new Touch[0];
     }
 
     static IEnumerable<(string path, Button button)> Buttons(IEnumerable<Transform> transforms, string parentPath)

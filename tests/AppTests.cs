@@ -200,4 +200,20 @@ public class AppTests
         Assert.DoesNotContain("GuideUI", screens[10]);
         Assert.Contains("clip=Clip1 time=2.03 speed=1", screens[10]);
     }
+
+    [Fact]
+    public void ADragTurnsTheCameraAroundTheFocusAndAPinchZoomsWithinItsBounds()
+    {
+        string[] screens = Screens(Run(OpenFirstMove + "click GuideUI\ndrag 30\nscreen\npinch 100\nscreen\npinch 1000\nscreen\n"
+            + "pinch -1000\nscreen\nkey Escape\nwait 0.2\nclick AnimitionItem\nscreen"));
+
+        Assert.Contains("fov=65 world=(-2.6, 3.9, 6.6)", screens[0]);
+        Assert.Contains("Focus pos=(0, 1.2, 0)", screens[0]);
+        // (-2.6, 6.6) turned 30 degrees about the focus's vertical axis, looking at (0, 1.2, 0).
+        Assert.Contains("fov=65 world=(1.05, 3.9, 7.02) forward=(-0.14, -0.36, -0.92)", screens[1]);
+        Assert.Contains("fov=55 world=(1.05, 3.9, 7.02)", screens[2]);
+        Assert.Contains("fov=35", screens[3]);
+        Assert.Contains("fov=85", screens[4]);
+        Assert.Contains("fov=65 world=(-2.6, 3.9, 6.6)", screens[5]);
+    }
 }
