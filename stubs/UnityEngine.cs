@@ -142,15 +142,12 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool asset;
-        private bool destroyedFlag;
 
         public Transform transform { get; }
 
         public bool activeSelf { get; private set; } = true;
 
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-        internal override bool isDestroyed { get => destroyedFlag; set => destroyedFlag = value; }
 
         public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)), false)
         {
@@ -256,7 +253,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
 
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy && !isDestroyed;
+        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
