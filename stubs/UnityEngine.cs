@@ -180,10 +180,17 @@ namespace UnityEngine
 
         Component AddComponent(Type type)
         {
+            Component c = Attach(type);
+            if (activeInHierarchy && !asset) c.Awaken();
+            return c;
+        }
+
+        /// <summary>A new component on this object, without Awake.</summary>
+        internal Component Attach(Type type)
+        {
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
             components.Add(c);
-            if (activeInHierarchy && !asset) c.Awaken();
             return c;
         }
 
@@ -210,10 +217,8 @@ namespace UnityEngine
             copy.transform.parent = parent;
             foreach (Component c in components.Where(c => !(c is Transform)))
             {
-                var cc = (Component)Activator.CreateInstance(c.GetType());
+                Component cc = copy.Attach(c.GetType());
                 foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) f.SetValue(cc, f.GetValue(c));
-                cc.gameObject = copy;
-                copy.components.Add(cc);
                 map[c] = cc;
             }
             foreach (Transform child in transform.children) copy.transform.children.Add(child.gameObject.Copy(copy.transform, map).transform);
@@ -533,9 +538,7 @@ namespace UnityEngine
             foreach (KeyValuePair<string, JsonNode> entry in node["components"]?.AsObject() ?? new JsonObject())
             {
                 Type type = typeof(Engine).Assembly.GetTypes().First(t => t.Name == entry.Key);
-                var c = (Component)Activator.CreateInstance(type);
-                c.gameObject = go;
-                go.components.Add(c);
+                Component c = go.Attach(type);
                 foreach (KeyValuePair<string, JsonNode> field in entry.Value.AsObject())
                 {
                     FieldInfo f = type.GetField(field.Key);
