@@ -134,7 +134,7 @@ public class CameraControler : MonoBehaviour
             transform.LookAt(target);
         }
 
-        if (isRotateAroundSmoothly)
+        if (isRotateAroundSmoothly && target != null)
         {
             // Orbit speed is in degrees per second.
             transform.RotateAround(target.transform.position, Vector3.up, Time.deltaTime * rotateSmoothlySpeed);
