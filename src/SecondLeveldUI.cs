@@ -59,7 +59,7 @@ public class SecondLeveldUI : MonoBehaviour
     public void AddItem(string title, int stars, int iconId,Action<int> action)
     {
         GameObject srcItem = Resources.Load<GameObject>("UI/Prefabs/AnimitionItem");
-        GameObject item = GameObject.Instantiate(srcItem) as GameObject;
+        GameObject item = GameObject.Instantiate(srcItem);
         item.transform.SetParent(content, false);
         item.transform.Find("TxtTitle").GetComponent<Text>().text = title;
 
@@ -76,7 +76,7 @@ public class SecondLeveldUI : MonoBehaviour
         // the rest up to three.
         for (int i = 0; i < stars; i++)
         {
-            GameObject star = GameObject.Instantiate(star1) as GameObject;
+            GameObject star = GameObject.Instantiate(star1);
             star.transform.SetParent(floorStar);
             star.transform.localPosition = Vector3.zero;
             star.transform.localScale = Vector3.one;
@@ -85,7 +85,7 @@ public class SecondLeveldUI : MonoBehaviour
         // With stars above 3 this loop does not run, so more than three filled stars are shown.
         for (int i = 0; i < 3 - stars; i++)
         {
-            GameObject star = GameObject.Instantiate(star2) as GameObject;
+            GameObject star = GameObject.Instantiate(star2);
             star.transform.SetParent(floorStar);
             star.transform.localPosition = Vector3.zero;
             star.transform.localScale = Vector3.one;
@@ -93,7 +93,7 @@ public class SecondLeveldUI : MonoBehaviour
 
         // Taken right after the item is parented, so each entry's index is its zero-based position
         // in content at creation time.
-        int count = (int)this.content.childCount - 1;
+        int count = this.content.childCount - 1;
         item.GetComponent<Button>().onClick.AddListener(() =>
         {
 
