@@ -396,9 +396,9 @@ public class AppController : MonoBehaviour
         float designHeight = GetDesignResolusion().y;
         float designWidth = GetDesignResolusion().x;
 
-        Vector3 rectWidth = rectTransform.anchoredPosition;
+        Vector3 rectPosition = rectTransform.anchoredPosition;
 
-        rectTransform.anchoredPosition = new Vector2((rectWidth.x * scrWidth) / designWidth, (rectWidth.y * scrHeight) / designHeight);
+        rectTransform.anchoredPosition = new Vector2((rectPosition.x * scrWidth) / designWidth, (rectPosition.y * scrHeight) / designHeight);
     }
 
     /// <summary>
