@@ -231,12 +231,12 @@ public class AppController : MonoBehaviour
         }
     }
 
-    private void OnSecondUIBtnCallBack(int index1,int index2)
+    private void OnSecondUIBtnCallBack(int categoryIndex,int itemIndex)
     {
-        Debug.Log("Choose:" + index1 + "," + index2);
-        string title = localData.keys[index1];
+        Debug.Log("Choose:" + categoryIndex + "," + itemIndex);
+        string title = localData.keys[categoryIndex];
 
-        int clipId = (int)localData[title]["detail"][index2]["animition"].n;
+        int clipId = (int)localData[title]["detail"][itemIndex]["animition"].n;
 
         int clipCounts = animationControler.GetClipsCount();
 
@@ -254,7 +254,7 @@ public class AppController : MonoBehaviour
 
         playUIScript = ui.GetComponent<PlayUI>();
 
-        playUIScript.SetTitle(localData[title]["detail"][index2]["title"].str);
+        playUIScript.SetTitle(localData[title]["detail"][itemIndex]["title"].str);
 
         // Hides the world, restores both menus and rewinds the animation, and removes the guide if
         // it is still up.
