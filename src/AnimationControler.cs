@@ -187,12 +187,7 @@ public class AnimationControler : MonoBehaviour {
 
     private string ClipIndexToName(int index)
     {
-        string name = GetClipByIndex(index);
-
-        if (name == null)
-            return null;
-        else
-            return name;
+        return GetClipByIndex(index);
     }
 
     /// <summary>
